@@ -91,7 +91,7 @@ namespace ScreenBlocker
             this.xcfg.Settings["showWarning"].boolValue = this.showWarning;
             this.xcfg.Settings["closeOnEsc"].boolValue = this.closeOnEsc;
             this.xcfg.Settings["backColor"].intValue = this.backColor.ToArgb();
-            this.xcfg.Save("config.xml");
+            this.xcfg.Save(Application.StartupPath + @"\config.xml");
         }
     }
 }

@@ -1,0 +1,8 @@
+namespace ScreenBlocker
+{
+    public enum Modes
+    {
+        WAITING,
+        BLOCKED
+    }
+}
