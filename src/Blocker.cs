@@ -33,6 +33,7 @@ namespace ScreenBlocker
             this.settings.Load();
             this.updateSettings();
             this.aktywneToolStripMenuItem.Checked = this.settings.enabled;
+            this.trayIcon.Icon = this.settings.enabled ? Properties.Resources.icon : Properties.Resources.icon_inactive;
             this.mainTimer.Start();
             // Shown once and hidden straight away, so the program starts with only the tray icon
             // visible.

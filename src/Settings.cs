@@ -71,6 +71,8 @@ namespace ScreenBlocker
                 this.closeOnEsc = this.xcfg.Settings["closeOnEsc"].boolValue;
                 // A stored 0 is read as white rather than as a fully transparent colour.
                 this.backColor = (this.xcfg.Settings["backColor"].intValue == 0) ? Color.White : Color.FromArgb(this.xcfg.Settings["backColor"].intValue);
+                // Read last, so a file saved without it keeps its other values when Save adds it.
+                this.enabled = this.xcfg.Settings["enabled"].boolValue;
             }
             catch
             {
@@ -91,6 +93,7 @@ namespace ScreenBlocker
             this.xcfg.Settings["showWarning"].boolValue = this.showWarning;
             this.xcfg.Settings["closeOnEsc"].boolValue = this.closeOnEsc;
             this.xcfg.Settings["backColor"].intValue = this.backColor.ToArgb();
+            this.xcfg.Settings["enabled"].boolValue = this.enabled;
             this.xcfg.Save(Application.StartupPath + @"\config.xml");
         }
     }

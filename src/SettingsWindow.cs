@@ -220,6 +220,7 @@ namespace ScreenBlocker
             {
                 this.settings = this.oldSettings;
             }
+            this.regKey.Close();
             return this.settings;
         }
 

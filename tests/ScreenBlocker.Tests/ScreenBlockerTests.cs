@@ -182,13 +182,17 @@ namespace ScreenBlocker.Tests
                 Assert.Equal(10, field<Settings>(blocker, "settings").interval);
                 Assert.Equal("ScreenBlocker, pozostało 8min.", trayText(blocker));
 
+                SettingsWindow closed = null;
                 whenShown<SettingsWindow>(window =>
                 {
+                    closed = window;
                     field<CheckBox>(window, "checkAutostart").Checked = false;
                     field<Button>(window, "buttonOk").PerformClick();
                 });
                 field<ToolStripMenuItem>(blocker, "ustawieniaToolStripMenuItem").PerformClick();
                 Assert.Null(runKey().GetValue("ScreenBlocker"));
+                // The window's Run key handle is released once it closes.
+                Assert.Throws<ObjectDisposedException>(() => field<RegistryKey>(closed, "regKey").GetValue("ScreenBlocker"));
             }
         }
 
@@ -226,6 +230,13 @@ namespace ScreenBlocker.Tests
                 Assert.False(field<Timer>(blocker, "mainTimer").Enabled);
                 Assert.Equal("ScreenBlocker, nieaktywne", trayText(blocker));
                 Assert.Equal(Color.FromArgb(128, 128, 128).ToArgb(), trayIcon.Icon.ToBitmap().GetPixel(8, 8).ToArgb());
+                // The pause is saved, so the next start stays paused.
+                using (Blocker restarted = new Blocker())
+                {
+                    Assert.False(field<ToolStripMenuItem>(restarted, "aktywneToolStripMenuItem").Checked);
+                    Assert.Equal("ScreenBlocker, nieaktywne", trayText(restarted));
+                    Assert.Equal(Color.FromArgb(128, 128, 128).ToArgb(), field<NotifyIcon>(restarted, "trayIcon").Icon.ToBitmap().GetPixel(8, 8).ToArgb());
+                }
                 aktywne.PerformClick();
                 Assert.True(field<Timer>(blocker, "mainTimer").Enabled);
                 Assert.Equal("ScreenBlocker, pozostało 59min.", trayText(blocker));
