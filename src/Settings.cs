@@ -36,13 +36,6 @@ namespace ScreenBlocker
         /// </summary>
         public Settings(Settings settings)
         {
-            this.interval = 60;
-            this.blockTime = 5;
-            this.enabled = true;
-            this.showText = true;
-            this.showPicture = true;
-            this.showWarning = true;
-            this.backColor = Color.White;
             this.interval = settings.interval;
             this.blockTime = settings.blockTime;
             this.enabled = settings.enabled;
