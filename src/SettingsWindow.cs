@@ -239,7 +239,7 @@ namespace ScreenBlocker
             this.settings.backColor = this.colorPanel.BackColor;
             if (this.checkAutostart.Checked)
             {
-                this.regKey.SetValue("ScreenBlocker", Application.ExecutablePath.ToString());
+                this.regKey.SetValue("ScreenBlocker", Application.ExecutablePath);
             }
             else
             {
