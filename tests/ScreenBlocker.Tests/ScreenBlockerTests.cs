@@ -58,6 +58,11 @@ namespace ScreenBlocker.Tests
             return field<NotifyIcon>(blocker, "trayIcon").Text;
         }
 
+        private static int trayIconPixel(Blocker blocker)
+        {
+            return field<NotifyIcon>(blocker, "trayIcon").Icon.ToBitmap().GetPixel(8, 8).ToArgb();
+        }
+
         private static string configValue(string key)
         {
             return XDocument.Load(configPath).Root.Element(key).Value;
@@ -224,23 +229,22 @@ namespace ScreenBlocker.Tests
             using (Blocker blocker = new Blocker())
             {
                 ToolStripMenuItem aktywne = field<ToolStripMenuItem>(blocker, "aktywneToolStripMenuItem");
-                NotifyIcon trayIcon = field<NotifyIcon>(blocker, "trayIcon");
                 tick(blocker, 3);
                 aktywne.PerformClick();
                 Assert.False(field<Timer>(blocker, "mainTimer").Enabled);
                 Assert.Equal("ScreenBlocker, nieaktywne", trayText(blocker));
-                Assert.Equal(Color.FromArgb(128, 128, 128).ToArgb(), trayIcon.Icon.ToBitmap().GetPixel(8, 8).ToArgb());
+                Assert.Equal(Color.FromArgb(128, 128, 128).ToArgb(), trayIconPixel(blocker));
                 // The pause is saved, so the next start stays paused.
                 using (Blocker restarted = new Blocker())
                 {
                     Assert.False(field<ToolStripMenuItem>(restarted, "aktywneToolStripMenuItem").Checked);
                     Assert.Equal("ScreenBlocker, nieaktywne", trayText(restarted));
-                    Assert.Equal(Color.FromArgb(128, 128, 128).ToArgb(), field<NotifyIcon>(restarted, "trayIcon").Icon.ToBitmap().GetPixel(8, 8).ToArgb());
+                    Assert.Equal(Color.FromArgb(128, 128, 128).ToArgb(), trayIconPixel(restarted));
                 }
                 aktywne.PerformClick();
                 Assert.True(field<Timer>(blocker, "mainTimer").Enabled);
                 Assert.Equal("ScreenBlocker, pozostało 59min.", trayText(blocker));
-                Assert.NotEqual(Color.FromArgb(128, 128, 128).ToArgb(), trayIcon.Icon.ToBitmap().GetPixel(8, 8).ToArgb());
+                Assert.NotEqual(Color.FromArgb(128, 128, 128).ToArgb(), trayIconPixel(blocker));
             }
         }
 
